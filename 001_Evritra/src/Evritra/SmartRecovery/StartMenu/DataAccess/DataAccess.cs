@@ -4,7 +4,7 @@ using Evritra.SmartRecovery.StartMenu.DataAccess.Properties;
 using System.IO;
 using System.Resources;
 using Evritra.SmartRecovery.StartMenu.DataAccess.Readers;
-using Evritra.SmartRecovery.StartMenu.DataAccess.Reader;
+using Evritra.SmartRecovery.StartMenu.DataAccess.Settings;
 
 namespace Evritra.SmartRecovery.StartMenu.DataAccess
 {
@@ -31,7 +31,7 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                 {
                     if (item.Name == "ManageRepair")
                     {
-                        if (Policy.Setting.RuntimeSetting.isZeroAttachMode == false)
+                        if (RuntimeSetting.isZeroAttachMode == false)
                         {
                             mList.Add(item);
                         }
@@ -73,7 +73,8 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
 
                 // Each case takes Name from a fixed index of the unfiltered sortedArray rather
                 // than from item. The array must hold at least four entries when "Technicianmode"
-                // or "Setting" is reached, or the index throws IndexOutOfRangeException.
+                // is reached, and five when "Setting" is, or the index throws
+                // IndexOutOfRangeException.
                 foreach (Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray item in mSortedItem)
                 {
                     // Names outside these cases are skipped with no button and no error.
@@ -157,7 +158,7 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                                             FileName =RuntimeSetting.enrollPath,
                                             Parameter = "start",
                                         },
-                                        Name = sortedArray[3].Name,
+                                        Name = sortedArray[4].Name,
                                         IsSilence = true
                                     }
                                 );
