@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Evritra.WPF.StartMenu
+{
+    public class ImageButton : Button
+    {
+    }
+}
