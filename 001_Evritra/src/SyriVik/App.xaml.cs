@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SyriVik
+{
+    public partial class App : Application
+    {
+    }
+}
