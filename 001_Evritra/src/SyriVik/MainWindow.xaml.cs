@@ -175,7 +175,6 @@ namespace SyriVik
                 return;
             }
             mAppListMgr.DelItem(mAppListMgr.AppList.IndexOf(item));
-            item.EditMode = Visibility.Hidden;
             mAddAppListMgr.AddItem(item);
             if (mAppListMgr.AppList.Count == 0)
             {
