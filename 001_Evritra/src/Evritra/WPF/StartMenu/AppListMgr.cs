@@ -216,8 +216,8 @@ namespace Evritra.WPF.StartMenu
                                     item.IconLocation = iconLocation;
                                     item.EditMode = mEditMode;
 
-                                    // The first entry with the same shortcut path, or the same
-                                    // name and target, wins. Later ones are logged and dropped.
+                                    // The first entry with the same non-empty shortcut path, or
+                                    // the same name and target, wins. Later ones are logged and dropped.
                                     if (!IsItemExistInList(item, resultList.GetEnumerator()))
                                     {
                                         resultList.Add(item);
@@ -892,7 +892,7 @@ namespace Evritra.WPF.StartMenu
                 {
                     // An entry whose fields are null throws NullReferenceException. That entry is
                     // logged and treated as a non-match.
-                    if (t != null && (t.ShortcutPath.Equals(item.ShortcutPath, StartMenuUtils.sStringComparison))
+                    if (t != null && (!string.IsNullOrEmpty(t.ShortcutPath) && t.ShortcutPath.Equals(item.ShortcutPath, StartMenuUtils.sStringComparison))
                         || (t.Name.Equals(item.Name, StartMenuUtils.sStringComparison)
                         && t.TargetPath.Equals(item.TargetPath, StartMenuUtils.sStringComparison)))
                     {
@@ -913,14 +913,14 @@ namespace Evritra.WPF.StartMenu
         {
             bool ret = false;
             // Reset lets callers pass any fresh enumerator. Entries are the same item when their
-            // shortcut paths match, or their names and targets both match.
+            // non-empty shortcut paths match, or their names and targets both match.
             appList.Reset();
             while (appList.MoveNext())
             {
                 try
                 {
                     AppListItem t = appList.Current;
-                    if (t != null && (t.ShortcutPath.Equals(item.ShortcutPath, StartMenuUtils.sStringComparison))
+                    if (t != null && (!string.IsNullOrEmpty(t.ShortcutPath) && t.ShortcutPath.Equals(item.ShortcutPath, StartMenuUtils.sStringComparison))
                         || (t.Name.Equals(item.Name, StartMenuUtils.sStringComparison)
                         && t.TargetPath.Equals(item.TargetPath, StartMenuUtils.sStringComparison)))
                     {
