@@ -952,10 +952,10 @@ namespace Evritra.WPF.StartMenu
                         || tPath.Equals(string.Empty))
                     {
                         // The uninstall list is compared with the upper-cased path, so its entries
-                        // must be upper-case. The executable named in Constant.APP_NAME is
-                        // excluded.
-                        if ((false == mUninstallAppList.Contains(tPath.ToUpper()))
-                            && File.Exists(tPath) && !tPath.EndsWith("MelroTec.exe", StartMenuUtils.sStringComparison))
+                        // must be upper-case. An empty target is kept without either check. The
+                        // executable named in Constant.APP_NAME is excluded.
+                        if ((tPath.Equals(string.Empty) || ((false == mUninstallAppList.Contains(tPath.ToUpper()))
+                            && File.Exists(tPath))) && !tPath.EndsWith("MelroTec.exe", StartMenuUtils.sStringComparison))
                         {
                             bValid = true;
                         }
