@@ -373,7 +373,8 @@ namespace SyriVik
             }
             mAnimTrack.Add(end);
 
-            mLeftOffset = mParent.ActualWidth;
+            // Docked right, the window sits left of the panel, so the offset is its own width back.
+            mLeftOffset = right ? -mWidth : mParent.ActualWidth;
             mTopOffset = Top - mParent.Top;
 
             if (mAnimTimer == null) {
