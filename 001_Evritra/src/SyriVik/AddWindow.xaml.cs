@@ -481,6 +481,7 @@ namespace SyriVik
                     }
                 }
             }
+            mMouseDownItemIndex = -1;
         }
 
         private void HandleListViewItemMouseDown(object sender, MouseButtonEventArgs e)
