@@ -203,11 +203,11 @@ namespace Evritra.WPF.StartMenu
             }
             catch (System.ArgumentException ae)
             {
-                System.Diagnostics.Trace.WriteLine("ArgumentException:{0}", ae.ToString());
+                System.Diagnostics.Trace.WriteLine(string.Format("ArgumentException:{0}", ae.ToString()));
             }
             catch (System.PlatformNotSupportedException pe)
             {
-                System.Diagnostics.Trace.WriteLine("PlatformNotSupportedException:{0}", pe.ToString());
+                System.Diagnostics.Trace.WriteLine(string.Format("PlatformNotSupportedException:{0}", pe.ToString()));
             }
             return str;
         }
