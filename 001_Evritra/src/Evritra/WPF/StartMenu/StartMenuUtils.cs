@@ -332,7 +332,8 @@ namespace Evritra.WPF.StartMenu
         }
 
         /// <summary>
-        /// Caches the result. It is true only when the process itself is 64-bit (IntPtr.Size 8).
+        /// Caches the result. It is true on 64-bit Windows, a 32-bit process included, which is the
+        /// one whose system-folder paths are redirected.
         /// Concurrent first calls compute the same value, so the unsynchronised cache stays
         /// consistent.
         /// </summary>
@@ -343,7 +344,7 @@ namespace Evritra.WPF.StartMenu
                 return _sIs64OS;
             }
 
-            if (8 == IntPtr.Size)
+            if (Environment.Is64BitOperatingSystem)
             {
                 _sIs64OS = true;
             }
