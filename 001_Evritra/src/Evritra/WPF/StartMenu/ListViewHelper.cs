@@ -166,7 +166,9 @@ namespace Evritra.WPF.StartMenu
          ListViewHelper.ScrollListviewItemTo(listView, scrollToIndex, false);
          // Focus is set on a worker thread after a 50 ms sleep so the scroll can generate
          // containers first; calling GetListViewItem at once could return null for an item just
-         // scrolled in. The focus parameter is not read; focus is always attempted.
+         // scrolled in. Nothing is focused when focus is false.
+         if (!focus)
+            return;
          new System.Threading.Thread(() =>
          {
             System.Threading.Thread.Sleep(50);
@@ -193,6 +195,8 @@ namespace Evritra.WPF.StartMenu
             0 :
             firstVisibleItem - maxPageItems + 1;
          ListViewHelper.ScrollListviewItemTo(listView, scrollToIndex, false);
+         if (!focus)
+            return;
          new System.Threading.Thread(() =>
          {
             System.Threading.Thread.Sleep(50);
