@@ -308,6 +308,8 @@ namespace Evritra.WPF.StartMenu
                 {
                     // The bitmap must be made inside try, before finally releases the handles.
                     icon = Imaging.CreateBitmapSourceFromHIcon(t.Handle, new System.Windows.Int32Rect(0, 0, t.Width, t.Height), BitmapSizeOptions.FromEmptyOptions());
+                    // The bitmap is a copy, so the cloned or extracted icon's handle is freed now.
+                    t.Dispose();
                 }
             }
             catch (Exception e)
