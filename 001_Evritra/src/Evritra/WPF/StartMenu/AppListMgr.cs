@@ -79,6 +79,8 @@ namespace Evritra.WPF.StartMenu
             mHandler = handler;
             if (mLoadingState == LOADING_READY)
             {
+                // Set here, not only on the thread, so a second call before it runs starts none.
+                mLoadingState = LOADING_RUNNING;
                 Thread thread = new Thread(DoInitAppList);
                 thread.Priority = ThreadPriority.Lowest;
                 thread.Start();
