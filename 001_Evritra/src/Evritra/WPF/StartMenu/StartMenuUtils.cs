@@ -221,6 +221,7 @@ namespace Evritra.WPF.StartMenu
                 {
                     pathList.Add(publicPath);
                 }
+                hklm.Close();
             }
 
             if (hkcu != null)
@@ -230,6 +231,7 @@ namespace Evritra.WPF.StartMenu
                 {
                     pathList.Add(privatePath);
                 }
+                hkcu.Close();
             }
 
             return pathList;
