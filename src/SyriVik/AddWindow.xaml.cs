@@ -261,9 +261,9 @@ namespace SyriVik
 
             btn_close_wnd.Content = ResMgr.GetInstance().GetString("Registation_Close");
             btn_close_wnd.ToolTip = ResMgr.GetInstance().GetString("Registation_Close");
-            // Tag 4 marks this button for window_KeyDown, which sends Tab focus from it back to
+            // This tag marks the button for window_KeyDown, which sends Tab focus from it back to
             // the main panel.
-            btn_close_wnd.Tag = 4;
+            btn_close_wnd.Tag = Constant.ADDWND_TAG_LASTTABINDEX;
         }
 
         void AddWindow_Loaded(object sender, RoutedEventArgs e)
@@ -418,11 +418,11 @@ namespace SyriVik
             mIsHidden = false;
             mIsExpended = true;
             mParent.EditMode = mParent.PreEditMode;
-            // Loading state 1 shows the loading indicator and 2 hides it; any other value leaves
-            // it as it is.
-            if (mAppListMgr.LoadingState == 1) {
+            // A running load shows the loading indicator and a completed one hides it; any other
+            // state leaves it as it is.
+            if (mAppListMgr.LoadingState == AppListMgr.LOADING_RUNNING) {
                 ShowLoadingBar();
-            } else if (mAppListMgr.LoadingState == 2) {
+            } else if (mAppListMgr.LoadingState == AppListMgr.LOADING_COMPLETED) {
                 HideLoadingBar();
             }
 
@@ -535,12 +535,12 @@ namespace SyriVik
                     break;
 
                 case Key.PageDown: {
-                        ListViewHelper.ScrollListviewPageDown(lv_add_apps, 8, true);
+                        ListViewHelper.ScrollListviewPageDown(lv_add_apps, Constant.ADDWND_MAX_PAGE_ITEMS, true);
                     }
                     break;
 
                 case Key.PageUp: {
-                        ListViewHelper.ScrollListviewPageUp(lv_add_apps, 8, true);
+                        ListViewHelper.ScrollListviewPageUp(lv_add_apps, Constant.ADDWND_MAX_PAGE_ITEMS, true);
                     }
                     break;
 
@@ -623,7 +623,7 @@ namespace SyriVik
                 case Key.Tab: {
                         ImageButton focusedBtn = Keyboard.FocusedElement as ImageButton;
                         if ((mParent != null) && (focusedBtn != null) && (focusedBtn.Tag != null)
-                            && ((int)focusedBtn.Tag == 4)) {
+                            && ((int)focusedBtn.Tag == Constant.ADDWND_TAG_LASTTABINDEX)) {
                             mParent.SetFocus();
                             e.Handled = true;
                         }
