@@ -281,7 +281,7 @@ namespace Evritra.WPF.StartMenu
                                                   128,
                                                   ref fileInfo,
                                                   Marshal.SizeOf(typeof(Win32APIs.FileInformation)),
-                                                  512) != 0)
+                                                  Win32APIs.SHGFI_DISPLAYNAME) != 0)
                                     {
                                         item.Name = fileInfo.szDisplayName;
                                     }
@@ -957,7 +957,7 @@ namespace Evritra.WPF.StartMenu
                         // must be upper-case. An empty target is kept without either check. The
                         // executable named in Constant.APP_NAME is excluded.
                         if ((tPath.Equals(string.Empty) || ((false == mUninstallAppList.Contains(tPath.ToUpper()))
-                            && File.Exists(tPath))) && !tPath.EndsWith("MelroTec.exe", StartMenuUtils.sStringComparison))
+                            && File.Exists(tPath))) && !tPath.EndsWith(Constant.APP_NAME, StartMenuUtils.sStringComparison))
                         {
                             bValid = true;
                         }

@@ -119,11 +119,11 @@ namespace Evritra.WPF.StartMenu
         /// </summary>
         public string GetIconLocation()
         {
-            StringBuilder iconPath = new StringBuilder(512, 512);
+            StringBuilder iconPath = new StringBuilder(MaxPath, MaxPath);
             int iconIndex = -1;
 
             Marshal.ThrowExceptionForHR(
-                link.GetIconLocation(iconPath, 512, out iconIndex));
+                link.GetIconLocation(iconPath, MaxPath, out iconIndex));
 
             if (iconIndex > 0)
             {

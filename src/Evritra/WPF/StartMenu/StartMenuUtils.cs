@@ -101,7 +101,7 @@ namespace Evritra.WPF.StartMenu
                     {
                         Win32APIs.Wow64DisableWow64FsRedirection(ref oldValue);
                     }
-                    int retValue = Win32APIs.ShellExecute(IntPtr.Zero, "open", file, null, sPath, 1);
+                    int retValue = Win32APIs.ShellExecute(IntPtr.Zero, "open", file, null, sPath, (int)DoExecuteToLaunch.ShowWindowCommands.SW_SHOWNORMAL);
                     // ShellExecute returns 32 or less on failure. The retry only acts when the
                     // shortcut targets a .cpl file, which is opened through rundll32 with the
                     // shortcut's arguments. Other failures are only logged.
@@ -117,7 +117,7 @@ namespace Evritra.WPF.StartMenu
                             if (target_arg.EndsWith(".cpl", sStringComparison))
                             {
                                 int retValueEx = Win32APIs.ShellExecute(IntPtr.Zero, null, "rundll32.exe",
-                                    String.Format("shell32.dll,Control_RunDLL {0},{1}", target_arg, arg), sPath, 1);
+                                    String.Format("shell32.dll,Control_RunDLL {0},{1}", target_arg, arg), sPath, (int)DoExecuteToLaunch.ShowWindowCommands.SW_SHOWNORMAL);
                                 LogUtils.WriteDebugInfo("LaunchAppNormal run cpl ShellExecute retValue[{0}]", retValueEx);
                             }
                         }
