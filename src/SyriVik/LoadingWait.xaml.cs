@@ -8,17 +8,15 @@ namespace SyriVik
 
     public partial class LoadingWait : Window
     {
-        // Fields
         private readonly DispatcherTimer mAnimTimer;
 
-        // Methods
         public LoadingWait()
         {
             this.InitializeComponent();
-            // ContextIdle lets ticks run only after higher-priority UI work. 0x4b is 75 ms, so at
-            // 36° per tick a full turn takes 750 ms.
+            // ContextIdle lets ticks run only after higher-priority UI work. At 75 ms and 36° per
+            // tick a full turn takes 750 ms.
             this.mAnimTimer = new DispatcherTimer(DispatcherPriority.ContextIdle, base.Dispatcher);
-            this.mAnimTimer.Interval = new TimeSpan(0, 0, 0, 0, 0x4b);
+            this.mAnimTimer.Interval = new TimeSpan(0, 0, 0, 0, 75);
         }
 
         /// <summary>
@@ -45,17 +43,17 @@ namespace SyriVik
 
         private void HandleLoaded(object sender, RoutedEventArgs e)
         {
-            // Step 0.62831853071795862 is 0.2π rad (36°), the same as the per-tick turn. Nine dots
-            // fill nine of ten slots and leave one gap.
-            SetPosition(this.C0, Math.PI, 0, 0.62831853071795862);
-            SetPosition(this.C1, Math.PI, 1, 0.62831853071795862);
-            SetPosition(this.C2, Math.PI, 2, 0.62831853071795862);
-            SetPosition(this.C3, Math.PI, 3, 0.62831853071795862);
-            SetPosition(this.C4, Math.PI, 4, 0.62831853071795862);
-            SetPosition(this.C5, Math.PI, 5, 0.62831853071795862);
-            SetPosition(this.C6, Math.PI, 6, 0.62831853071795862);
-            SetPosition(this.C7, Math.PI, 7, 0.62831853071795862);
-            SetPosition(this.C8, Math.PI, 8, 0.62831853071795862);
+            // The step, π / 5 rad, is 36°, the same as the per-tick turn. Nine dots fill nine of
+            // ten slots and leave one gap.
+            SetPosition(this.C0, Math.PI, 0, Math.PI / 5);
+            SetPosition(this.C1, Math.PI, 1, Math.PI / 5);
+            SetPosition(this.C2, Math.PI, 2, Math.PI / 5);
+            SetPosition(this.C3, Math.PI, 3, Math.PI / 5);
+            SetPosition(this.C4, Math.PI, 4, Math.PI / 5);
+            SetPosition(this.C5, Math.PI, 5, Math.PI / 5);
+            SetPosition(this.C6, Math.PI, 6, Math.PI / 5);
+            SetPosition(this.C7, Math.PI, 7, Math.PI / 5);
+            SetPosition(this.C8, Math.PI, 8, Math.PI / 5);
         }
 
         /// <summary>
