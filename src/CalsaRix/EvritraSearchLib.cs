@@ -134,8 +134,7 @@ namespace CalsaRix
         /// </summary>
         public string Next()
         {
-            string ret;
-            ret = ret = mainHeader + endLine;
+            string ret = mainHeader + endLine;
             // Remaining = files.Count - currentCount; once everything is consumed this gives count
             // 0 and no items.
             if ((files.Count - currentCount) > m_maxResults)

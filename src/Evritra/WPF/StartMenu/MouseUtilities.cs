@@ -36,7 +36,7 @@ namespace Evritra.WPF.StartMenu
 
             // Converts screen pixels to coordinates of the given visual, which must be connected
             // to a presentation source.
-            return relativeTo.PointFromScreen(new Point((Double)pt.X, (Double)pt.Y));
+            return relativeTo.PointFromScreen(new Point(pt.X, pt.Y));
         }
     }
 }

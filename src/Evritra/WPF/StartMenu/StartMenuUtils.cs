@@ -93,8 +93,7 @@ namespace Evritra.WPF.StartMenu
                 string sPath = ParseDirFromFile(file);
                 if (sPath != null)
                 {
-                    IntPtr oldValue;
-                    oldValue = new IntPtr();
+                    IntPtr oldValue = new IntPtr();
                     // The redirection state saved here must be reverted under the same condition
                     // below. Both checks read the cached Is64OS value.
                     if (Is64OS())
@@ -284,8 +283,7 @@ namespace Evritra.WPF.StartMenu
             BitmapSource icon = null;
             UInt32 retValue = 0;
             IntPtr[] phiconLarge = { IntPtr.Zero };
-            IntPtr oldValue;
-            oldValue = new IntPtr();
+            IntPtr oldValue = new IntPtr();
             bool is64OS = Is64OS();
             try
             {
@@ -404,8 +402,7 @@ namespace Evritra.WPF.StartMenu
 
         public static System.Drawing.Rectangle GetScreenBonds()
         {
-            System.Drawing.Rectangle rect = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-            return rect;
+            return System.Windows.Forms.Screen.PrimaryScreen.Bounds;
         }
 
         /// <summary>
@@ -506,22 +503,20 @@ namespace Evritra.WPF.StartMenu
                 }
                 if (isValidShortcut)
                 {
-                    string lnkPath = link;
                     item = new AppListItem();
-                    Win32APIs.FileInformation fileInfo;
-                    fileInfo = new Win32APIs.FileInformation();
-                    int retValue = Win32APIs.SHGetFileInfo(lnkPath, 128, ref fileInfo, Marshal.SizeOf(typeof(Win32APIs.FileInformation)), Win32APIs.SHGFI_DISPLAYNAME);
+                    Win32APIs.FileInformation fileInfo = new Win32APIs.FileInformation();
+                    int retValue = Win32APIs.SHGetFileInfo(link, 128, ref fileInfo, Marshal.SizeOf(typeof(Win32APIs.FileInformation)), Win32APIs.SHGFI_DISPLAYNAME);
                     if (retValue != 0)
                     {
                         item.Name = fileInfo.szDisplayName;
                     }
                     else
                     {
-                        string appNameTmp = lnkPath.Substring(lnkPath.LastIndexOf('\\') + 1);
+                        string appNameTmp = link.Substring(link.LastIndexOf('\\') + 1);
                         item.Name = appNameTmp.Substring(0, appNameTmp.LastIndexOf('.'));
                     }
                     item.TargetPath = AppListMgr.ProcessPath(shortcut.Path);
-                    item.ShortcutPath = lnkPath;
+                    item.ShortcutPath = link;
                     // The icon location falls back to the shortcut path when the shortcut has no
                     // target.
                     item.IconLocation = AppListMgr.ProcessIconLocation(AppListMgr.ProcessPath(shortcut.GetIconLocation()), string.IsNullOrEmpty(item.TargetPath) ? item.ShortcutPath : item.TargetPath);
@@ -542,8 +537,7 @@ namespace Evritra.WPF.StartMenu
         /// </summary>
         public static List<string> GetUninstallAppFromRegistry()
         {
-            List<string> uninstallAppList;
-            uninstallAppList = new List<string>();
+            List<string> uninstallAppList = new List<string>();
             List<RegistryKey> regKeyList = new List<RegistryKey>();
             RegistryKey rlm = Registry.LocalMachine;
             RegistryKey rcu = Registry.CurrentUser;
