@@ -16,7 +16,7 @@ namespace Evritra.WPF.StartMenu
 {
     public class StartMenuUtils
     {
-        public delegate bool IsInvalidShortcutHandler(Shortcut shortcut);
+        public delegate bool IsValidShortcutHandler(Shortcut shortcut);
 
         private static bool _sIs64OS = false;
         private static bool _sIs64OsInitialized = false;
@@ -489,7 +489,7 @@ namespace Evritra.WPF.StartMenu
         /// the item is created returns the partly filled item. The name falls back to the file name
         /// without extension, so C:\a\Foo.lnk gives Foo.
         /// </summary>
-        public static AppListItem GetAppListItemFromLinkFile(string link, IsInvalidShortcutHandler isValidHandler)
+        public static AppListItem GetAppListItemFromLinkFile(string link, IsValidShortcutHandler isValidHandler)
         {
             AppListItem item = null;
             bool isValidShortcut = true;
