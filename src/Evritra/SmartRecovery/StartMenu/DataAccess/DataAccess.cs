@@ -14,7 +14,7 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
     /// </summary>
     public class DataAccess : IDataAccess
     {
-        public Evritra.SmartRecovery.StartMenu.DataAccess.Entity.Folder GetMenuItem()
+        public Entity.Folder GetMenuItem()
         {
             return ReaderMenuConfig.XmlMenuConfigReader();
         }
@@ -24,10 +24,10 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
         /// all other names pass through unchanged. An empty array gives an empty array, and a null
         /// array throws at the foreach.
         /// </summary>
-        public Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray[] GetSortedArray(Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray[] arraySortedItem)
+        public Entity.SortedArray[] GetSortedArray(Entity.SortedArray[] arraySortedItem)
         {
-                List<Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray> mList = new List<Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray>();
-                foreach (Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray item in arraySortedItem)
+                List<Entity.SortedArray> mList = new List<Entity.SortedArray>();
+                foreach (Entity.SortedArray item in arraySortedItem)
                 {
                     if (item.Name == "ManageRepair")
                     {
@@ -52,14 +52,14 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
         /// name in folderButton yet. It changes and returns the folderButton it was given, not a
         /// copy.
         /// </summary>
-        public Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButton GetFolderButton(Entity.FolderButton folderButton,Entity.SortedArray[] sortedArray)
+        public Entity.FolderButton GetFolderButton(Entity.FolderButton folderButton,Entity.SortedArray[] sortedArray)
         {
                 // Starting from the filtered list means names dropped for zero-attach mode never
                 // get a button, even though the loop below walks the unfiltered array.
-                List<Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray> mSortedItem = new List<Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray>(GetSortedArray(sortedArray));
-                foreach (Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray item in sortedArray)
+                List<Entity.SortedArray> mSortedItem = new List<Entity.SortedArray>(GetSortedArray(sortedArray));
+                foreach (Entity.SortedArray item in sortedArray)
                 {
-                    foreach (Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButtonItem fbi in folderButton.Items)
+                    foreach (Entity.FolderButtonItem fbi in folderButton.Items)
                     {
                         if (item.Name == fbi.Name)
                         {
@@ -75,7 +75,7 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                 // than from item. The array must hold at least four entries when "Technicianmode"
                 // is reached, and five when "Setting" is, or the index throws
                 // IndexOutOfRangeException.
-                foreach (Evritra.SmartRecovery.StartMenu.DataAccess.Entity.SortedArray item in mSortedItem)
+                foreach (Entity.SortedArray item in mSortedItem)
                 {
                     // Names outside these cases are skipped with no button and no error.
                     switch (item.Name)
@@ -84,11 +84,11 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                             // Runs Ecrt.exe silently from under the install folder, e.g. an
                             // installPath of C:\App gives C:\App\EControTray\Ecrt.exe.
                             folderButton.AddButton(
-                                    new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButtonItem()
+                                    new Entity.FolderButtonItem()
                                     {
-                                        DisplayName = Evritra.SmartRecovery.StartMenu.DataAccess.Settings.RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_RESTORENAME"),
-                                        Icon = Evritra.SmartRecovery.StartMenu.DataAccess.Properties.Resources.sel_32x32_tools_ui_restore,
-                                        SilenceCommand = new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.Command() 
+                                        DisplayName = RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_RESTORENAME"),
+                                        Icon = Resources.sel_32x32_tools_ui_restore,
+                                        SilenceCommand = new Entity.Command() 
                                                                         { 
                                                                             FileName = Path.Combine(RuntimeSetting.installPath, @"EControTray\Ecrt.exe") 
                                                                         },
@@ -99,11 +99,11 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                             break;
                         case "Recover":
                                 folderButton.AddButton(
-                                    new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButtonItem()
+                                    new Entity.FolderButtonItem()
                                     {
-                                        DisplayName = Evritra.SmartRecovery.StartMenu.DataAccess.Settings.RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_TITLE_RESTORE"),
-                                        Icon = Evritra.SmartRecovery.StartMenu.DataAccess.Properties.Resources.sel_32x32_ui_restore,
-                                        SilenceCommand = new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.Command()
+                                        DisplayName = RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_TITLE_RESTORE"),
+                                        Icon = Resources.sel_32x32_ui_restore,
+                                        SilenceCommand = new Entity.Command()
                                         {
                                             FileName = RuntimeSetting.primaryRescuePath
                                         },
@@ -116,11 +116,11 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                         // installPath as is.
                         case "Backup":
                                 folderButton.AddButton(
-                                    new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButtonItem()
+                                    new Entity.FolderButtonItem()
                                     {
-                                        DisplayName = Evritra.SmartRecovery.StartMenu.DataAccess.Settings.RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_TITLE_CREATEREADYCD"),
-                                        Icon = Evritra.SmartRecovery.StartMenu.DataAccess.Properties.Resources.sel_32x32_ui_createreadycd,
-                                        CommandOriginal = new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.Command()
+                                        DisplayName = RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_TITLE_CREATEREADYCD"),
+                                        Icon = Resources.sel_32x32_ui_createreadycd,
+                                        CommandOriginal = new Entity.Command()
                                         {
                                             FileName = RuntimeSetting.primaryRescuePath,
                                             Parameter = @"restore",
@@ -132,11 +132,11 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                             break;
                             case "Technicianmode":
                                 folderButton.AddButton(
-                                    new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButtonItem()
+                                    new Entity.FolderButtonItem()
                                     {
-                                        DisplayName = Evritra.SmartRecovery.StartMenu.DataAccess.Settings.RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_TITLE_TECHNICANMODE"),
-                                        Icon = Evritra.SmartRecovery.StartMenu.DataAccess.Properties.Resources.sel_32x32_tools_technicianmode,
-                                        CommandOriginal = new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.Command()
+                                        DisplayName = RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_TITLE_TECHNICANMODE"),
+                                        Icon = Resources.sel_32x32_tools_technicianmode,
+                                        CommandOriginal = new Entity.Command()
                                         {
                                             FileName = RuntimeSetting.primaryRescuePath,
                                             Parameter = "restore -technicianMode",
@@ -149,11 +149,11 @@ namespace Evritra.SmartRecovery.StartMenu.DataAccess
                         // Runs enrollPath with "start" as a silent command.
                         case "Setting":
                             folderButton.AddButton(
-                                    new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.FolderButtonItem()
+                                    new Entity.FolderButtonItem()
                                     {
-                                        DisplayName = Evritra.SmartRecovery.StartMenu.DataAccess.Settings.RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_SETTINGSNAME"),
-                                        Icon = Evritra.SmartRecovery.StartMenu.DataAccess.Properties.Resources.sel_32x32_settings_setting,
-                                        SilenceCommand = new Evritra.SmartRecovery.StartMenu.DataAccess.Entity.Command()
+                                        DisplayName = RuntimeSetting.GetLocalizationDescriptionByKey("STARTMENU_SETTINGSNAME"),
+                                        Icon = Resources.sel_32x32_settings_setting,
+                                        SilenceCommand = new Entity.Command()
                                         {
                                             FileName =RuntimeSetting.enrollPath,
                                             Parameter = "start",
